@@ -126,8 +126,8 @@ class PllMath{
 						LocalCalVcoInClktmp = LocalCalVcoInClk * PllN[LocalNcount];//PLLクロック＝入力(inputHz/m)*n  Nが倍率ｯぽい
 						// Only whole-number VCO values are kept. For example, In=8 and M=8 give
 						// 1.0, and 1.0*336 gives 336 with no fraction left over.
-						if(LocalCalVcoInClktmp - (uint)LocalCalVcoInClktmp <= 0.0000001){//PLLクロックを切り捨てた整数値との誤差が1e-7以下か？
-							LocalVcoClk = (uint)LocalCalVcoInClktmp;
+						if(System.Math.Abs(LocalCalVcoInClktmp - System.Math.Round(LocalCalVcoInClktmp)) <= 0.0000001){//PLLクロックを四捨五入した整数値との誤差が上下とも1e-7以下か？
+							LocalVcoClk = (uint)System.Math.Round(LocalCalVcoInClktmp);
 							if(LocalVcoClk >= 192 && LocalVcoClk <= 432 && (LocalVcoClk % PllP[LocalPcount]) == 0){//VCOクロック＝入力クロック／m*n　VCOクロック＝192〜432Mhzゆえに＜制限
 								// An exact quotient is guaranteed by the modulo check above. For
 								// example, 336/2 gives 168.

@@ -21,6 +21,13 @@ public class PllMathTests {
 	}
 
 	[Fact]
+	public void PllClkCalcKeepsVcoJustBelowWholeMhz(){
+		PllMath stPllMath = Calc(false, 12, 72);//12.0/11*396 gives 431.99999999999994
+		Assert.Equal(12u, stPllMath.ValidPllCount);
+		Assert.Equal(432u, stPllMath.stPllClkValid.Single(v => v.ValidPllN == 396 && v.ValidPllM == 11 && v.ValidPllP == 6).ValidVcoOutClk);
+	}
+
+	[Fact]
 	public void NoVcoInputInRangeGivesNoSettingAndLaterStepsRun(){
 		PllMath stPllMath = new PllMath();
 		stPllMath.SettingPllMath(false, 1, 168);

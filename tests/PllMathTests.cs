@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-public class PllMathTests {
+public class PllMathTests{
 	static PllMath Calc(bool IniUseIntFlag, uint IniInHelz, uint IniOutHelz){
 		PllMath stPllMath = new PllMath();
 		stPllMath.SettingPllMath(IniUseIntFlag, IniInHelz, IniOutHelz);

@@ -15,8 +15,7 @@ class PllValid{
 	public PllValid PllValidClone(){//中身(プロパティ)もちゃんとコピーしてる
 		// All fields are value types, so a memberwise copy fully separates the clone from the
 		// source.
-		PllValid stPllValidClone = (PllValid)this.MemberwiseClone();
-		return stPllValidClone;
+		return (PllValid)this.MemberwiseClone();
 	}
 }
 
@@ -74,14 +73,12 @@ class PllMath{
 	}
 	public uint ValidPllCount{
 		get{
-			uint RetVal = ValidPllCnt;
-			return RetVal;
+			return ValidPllCnt;
 		}
 	}
 	public uint Valid48ClkCount{//48クロックがでる数
 		get{
-			uint RetVal = Valid48ClkCnt;
-			return RetVal;
+			return Valid48ClkCnt;
 		}
 	}
 	public PllMath(){ //コンストラクタ//変数一括初期化
@@ -162,7 +159,6 @@ class PllMath{
 		}
 	}//全パターン計算してみる
 	public void SortValid48Clk(){
-		bool Flag48Exist = true;
 		//============VCOクロック48MhzMatch検査============
 		uint LocalTmpCnt, LocalCount;
 		bool LocalFlag48Valid;
@@ -197,7 +193,7 @@ class PllMath{
 			}
 			// This counts entries with no 48 MHz Q, so Valid48ClkCnt + InValid48ClkCnt always
 			// equals ValidPllCnt.
-			if(LocalFlag48Valid != Flag48Exist){
+			if(!LocalFlag48Valid){
 				InValid48ClkCnt++;
 			}
 		}
@@ -251,7 +247,6 @@ class PllMath{
 	}
 	public void GetPllCfgr(){
 		uint LocalConst;
-		bool LocalFlag = false;
 
 		for(LocalConst = 0;LocalConst < Valid48ClkCnt;LocalConst++){
 			stPllClkValid[LocalConst].ValidPllCfgr = 0;
@@ -263,7 +258,7 @@ class PllMath{
 			stPllClkValid[LocalConst].ValidPllCfgr |= (stPllClkValid[LocalConst].ValidPllQ << 24);
 			// Bit 22 is set only when UseIntClkFlag is false. In the example above this gives
 			// 0x07405408.
-			if(UseIntClkFlag == LocalFlag){
+			if(!UseIntClkFlag){
 				stPllClkValid[LocalConst].ValidPllCfgr |= (1 << 22);
 			}
 		}
@@ -273,7 +268,7 @@ class PllMath{
 			stPllClkValid[LocalConst].ValidPllCfgr |= (stPllClkValid[LocalConst].ValidPllN << 6);
 			stPllClkValid[LocalConst].ValidPllCfgr |= stPllClkValid[LocalConst].ValidPllM;
 			stPllClkValid[LocalConst].ValidPllCfgr |= (((stPllClkValid[LocalConst].ValidPllP - 2) / 2) << 16);
-			if(UseIntClkFlag == LocalFlag){
+			if(!UseIntClkFlag){
 				stPllClkValid[LocalConst].ValidPllCfgr |= (1 << 22);
 			}
 		}

@@ -107,15 +107,15 @@ class PllMath{
 		LocalNMPCount = 0;
 		ValidPllCnt = 0;
 		stPllClkCand = new PllValid[100];//適当に100コ以内に収まるだろう
-		for(LocalNMPCount = 0;LocalNMPCount < 100; LocalNMPCount++){
+		for(LocalNMPCount = 0;LocalNMPCount < stPllClkCand.Length; LocalNMPCount++){
 			stPllClkCand[LocalNMPCount] = new PllValid();
 		}
 
 		// The search stops once 99 candidates are stored, so at most 99 settings are kept and
 		// later N/M pairs are never tried.
-		for(LocalNcount = 0;LocalNcount < (432-192+1) && ValidPllCnt < (100-1); LocalNcount++){
-			for(LocalMcount = 0;LocalMcount < (63-2+1) && ValidPllCnt < (100-1); LocalMcount++){
-				for(LocalPcount = 0;LocalPcount < (8-2)/2+1; LocalPcount++){
+		for(LocalNcount = 0;LocalNcount < PllN.Length && ValidPllCnt < (100-1); LocalNcount++){
+			for(LocalMcount = 0;LocalMcount < PllM.Length && ValidPllCnt < (100-1); LocalMcount++){
+				for(LocalPcount = 0;LocalPcount < PllP.Length; LocalPcount++){
 					// InHelz is checked against 1..2 and the VCO against 192..432, and OutHelz is
 					// compared directly, so all clocks here must be whole MHz.
 					LocalCalVcoInClk = (double)InHelz / PllM[LocalMcount];//PLL前クロック=inputHz/m　1<=inputHz/m<=2Mhzってえ制約があるｯぽい
@@ -172,7 +172,7 @@ class PllMath{
 	/////////// Valid48ClkCntでソートして48クロックだけどる(交換方式)
 		for(LocalCount = 0;LocalCount < ValidPllCnt;LocalCount++){
 			LocalFlag48Valid = false;
-			for(LocalTmpCnt = 0; LocalTmpCnt < (15-4+1) ;LocalTmpCnt++){
+			for(LocalTmpCnt = 0; LocalTmpCnt < PllQ.Length ;LocalTmpCnt++){
 				// Q is tried in rising order, so the smallest Q giving 48 is stored. For example,
 				// VCO 336 with Q=7 gives 48.
 				if(stPllClkValid[LocalCount].ValidVcoOutClk % PllQ[LocalTmpCnt] == 0){//VCOがQで割り切れるか確認

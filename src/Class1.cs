@@ -246,30 +246,30 @@ class PllMath{
 		System.Diagnostics.Debug.WriteLine("Vcoソートしました");
 	}
 	public void GetPllCfgr(){
-		uint LocalConst;
+		uint LocalCount;
 
-		for(LocalConst = 0;LocalConst < Valid48ClkCnt;LocalConst++){
-			stPllClkValid[LocalConst].ValidPllCfgr = 0;
+		for(LocalCount = 0;LocalCount < Valid48ClkCnt;LocalCount++){
+			stPllClkValid[LocalCount].ValidPllCfgr = 0;
 			// Field layout: M from bit 0, N from bit 6, P coded as (P-2)/2 at bit 16 (2→0, 8→3),
 			// and Q at bit 24. For example, N=336, M=8, P=2, Q=7 give 0x07005408.
-			stPllClkValid[LocalConst].ValidPllCfgr |= (stPllClkValid[LocalConst].ValidPllN << 6);
-			stPllClkValid[LocalConst].ValidPllCfgr |= stPllClkValid[LocalConst].ValidPllM;
-			stPllClkValid[LocalConst].ValidPllCfgr |= (((stPllClkValid[LocalConst].ValidPllP - 2) / 2) << 16);
-			stPllClkValid[LocalConst].ValidPllCfgr |= (stPllClkValid[LocalConst].ValidPllQ << 24);
+			stPllClkValid[LocalCount].ValidPllCfgr |= (stPllClkValid[LocalCount].ValidPllN << 6);
+			stPllClkValid[LocalCount].ValidPllCfgr |= stPllClkValid[LocalCount].ValidPllM;
+			stPllClkValid[LocalCount].ValidPllCfgr |= (((stPllClkValid[LocalCount].ValidPllP - 2) / 2) << 16);
+			stPllClkValid[LocalCount].ValidPllCfgr |= (stPllClkValid[LocalCount].ValidPllQ << 24);
 			// Bit 22 is set only when UseIntClkFlag is false. In the example above this gives
 			// 0x07405408.
 			if(!UseIntClkFlag){
-				stPllClkValid[LocalConst].ValidPllCfgr |= (1 << 22);
+				stPllClkValid[LocalCount].ValidPllCfgr |= (1 << 22);
 			}
 		}
 		// Entries without a 48 MHz Q get no Q field, so bits 24 and up stay zero.
-		for(LocalConst = Valid48ClkCnt;LocalConst < (Valid48ClkCnt + InValid48ClkCnt);LocalConst++){
-			stPllClkValid[LocalConst].ValidPllCfgr = 0;
-			stPllClkValid[LocalConst].ValidPllCfgr |= (stPllClkValid[LocalConst].ValidPllN << 6);
-			stPllClkValid[LocalConst].ValidPllCfgr |= stPllClkValid[LocalConst].ValidPllM;
-			stPllClkValid[LocalConst].ValidPllCfgr |= (((stPllClkValid[LocalConst].ValidPllP - 2) / 2) << 16);
+		for(LocalCount = Valid48ClkCnt;LocalCount < (Valid48ClkCnt + InValid48ClkCnt);LocalCount++){
+			stPllClkValid[LocalCount].ValidPllCfgr = 0;
+			stPllClkValid[LocalCount].ValidPllCfgr |= (stPllClkValid[LocalCount].ValidPllN << 6);
+			stPllClkValid[LocalCount].ValidPllCfgr |= stPllClkValid[LocalCount].ValidPllM;
+			stPllClkValid[LocalCount].ValidPllCfgr |= (((stPllClkValid[LocalCount].ValidPllP - 2) / 2) << 16);
 			if(!UseIntClkFlag){
-				stPllClkValid[LocalConst].ValidPllCfgr |= (1 << 22);
+				stPllClkValid[LocalCount].ValidPllCfgr |= (1 << 22);
 			}
 		}
 	}

@@ -116,7 +116,7 @@ class PllMath{
 		for(LocalNcount = 0;LocalNcount < PllN.Length && ValidPllCnt < (100-1); LocalNcount++){
 			for(LocalMcount = 0;LocalMcount < PllM.Length && ValidPllCnt < (100-1); LocalMcount++){
 				for(LocalPcount = 0;LocalPcount < PllP.Length; LocalPcount++){
-					// InHelz is checked against 1..2 and the VCO against 192..432, and OutHelz is
+					// InHelz/M is checked against 1..2 and the VCO against 192..432, and OutHelz is
 					// compared directly, so all clocks here must be whole MHz.
 					LocalCalVcoInClk = (double)InHelz / PllM[LocalMcount];//PLL前クロック=inputHz/m　1<=inputHz/m<=2Mhzってえ制約があるｯぽい
 					if(LocalCalVcoInClk >= 1 && LocalCalVcoInClk <= 2){//1〜2Mhzか？
